@@ -557,9 +557,9 @@ namespace VATRateChange
 				try
 				{
 					if(cmb_Protocol.Text == "Named Pipes")
-						ConnStr = "Server = " + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; Trusted_Connection = True; Net = dbnmpntw;";    	//Win NT & 2000
+						ConnStr = "Server = np:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; Trusted_Connection = True;";    	//Win NT & 2000
 					else
-						ConnStr = "Server = " + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; Trusted_Connection = True; Net = dbmssocn;";    	//Win 2003
+						ConnStr = "Server = tcp:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; Trusted_Connection = True;";    	//Win 2003
 
 					connMySql.ConnectionString = ConnStr;
 					connMySql.Open();
@@ -575,11 +575,11 @@ namespace VATRateChange
 				try 
 				{
 					if(cmb_Protocol.Text == "Named Pipes")
-						ConnStr = "Server = " + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; User ID = " + txt_Username.Text.Trim() 
-							+ "; Password = " + txt_Password.Text.Trim() + "; Trusted_Connection = False; PersistSecurityInfo = True; Net = dbnmpntw;";
+						ConnStr = "Server = np:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; User ID = " + txt_Username.Text.Trim() 
+							+ "; Password = " + txt_Password.Text.Trim() + "; Trusted_Connection = False; PersistSecurityInfo = True;";
 					else
-						ConnStr = "Server = " + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; User ID = " + txt_Username.Text.Trim() 
-							+ "; Password = " + txt_Password.Text.Trim() + "; Trusted_Connection = False; PersistSecurityInfo = True; Net = dbmssocn;";
+						ConnStr = "Server = tcp:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; User ID = " + txt_Username.Text.Trim() 
+							+ "; Password = " + txt_Password.Text.Trim() + "; Trusted_Connection = False; PersistSecurityInfo = True;";
 
 					connMySql.ConnectionString = ConnStr;
 					connMySql.Open();
@@ -1239,7 +1239,7 @@ namespace VATRateChange
 					objSQlComm.Parameters.Add(new System.Data.SqlClient.SqlParameter("@Credit",System.Data.SqlDbType.Decimal));
 					objSQlComm.Parameters["@Credit"].Value = dblNetAmt;
 					objSQlComm.Parameters.Add(new System.Data.SqlClient.SqlParameter("@NetAmount",System.Data.SqlDbType.Decimal));
-					objSQlComm.Parameters["@NetAmount"].Value = dblVATAmt;
+					objSQlComm.Parameters["@NetAmount"].Value = dblNetAmt;
 				}
 				objSQlComm.Parameters.Add(new System.Data.SqlClient.SqlParameter("@VATAmount",System.Data.SqlDbType.Decimal));
 				objSQlComm.Parameters["@VATAmount"].Value = dblVATAmt;
