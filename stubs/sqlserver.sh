@@ -22,4 +22,6 @@ dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll &
 server=$!
 trap 'kill $server' EXIT
 until (echo > /dev/tcp/127.0.0.1/1433) 2>/dev/null; do sleep 0.5; done
+echo "Type: Server Name 127.0.0.1 (for Named Pipes: .), Database Name DRIVE; SQL Server Authentication: User Name sa, Password drive;"
+echo "      Windows Authentication: signs in as $(whoami), the account in stubs/ntlm_users."
 "$@"
