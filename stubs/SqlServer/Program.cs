@@ -151,13 +151,6 @@ class Session
 	{
 		packetSize = BitConverter.ToInt32(data, 8);
 		string user = LoginString(data, 40);
-		// the password's bytes are sent with their halves swapped and XORed with 0xA5
-		byte[] password = new byte[BitConverter.ToUInt16(data, 46) * 2];
-		for (int i = 0; i < password.Length; i++)
-		{
-			int b = data[BitConverter.ToUInt16(data, 44) + i] ^ 0xA5;
-			password[i] = (byte)((b >> 4) | ((b & 0x0F) << 4));
-		}
 		string database = LoginString(data, 68);
 		var builder = new NpgsqlConnectionStringBuilder { Port = Program.PgPort, Database = database.ToLowerInvariant() };
 
@@ -185,14 +178,20 @@ class Session
 			user = auth.RemoteIdentity.Name;
 			user = user.Substring(user.LastIndexOf('\\') + 1);
 			builder.Host = Program.PgSocket;
-			builder.Username = user;
 		}
 		else
 		{
+			// the password's bytes are sent with their halves swapped and XORed with 0xA5
+			byte[] password = new byte[BitConverter.ToUInt16(data, 46) * 2];
+			for (int i = 0; i < password.Length; i++)
+			{
+				int b = data[BitConverter.ToUInt16(data, 44) + i] ^ 0xA5;
+				password[i] = (byte)((b >> 4) | ((b & 0x0F) << 4));
+			}
 			builder.Host = Program.PgHost;
-			builder.Username = user;
 			builder.Password = Encoding.Unicode.GetString(password);
 		}
+		builder.Username = user;
 
 		try
 		{
@@ -445,22 +444,25 @@ class Session
 		var w = new MemoryStream();
 		w.WriteByte(0x81);
 		w.Write(BitConverter.GetBytes((ushort)count));
-		var kinds = new Type[count];
+		// each column's TDS type: INTN, DECIMALN, FLTN, BITN, else NVARCHAR
+		var types = new byte[count];
 		var scales = new byte[count];
 		for (int c = 0; c < count; c++)
 		{
-			kinds[c] = reader.GetFieldType(c);
+			Type kind = reader.GetFieldType(c);
+			types[c] = kind == typeof(int) || kind == typeof(long) || kind == typeof(short) ? (byte)0x26 : kind == typeof(decimal) ? (byte)0x6A
+				: kind == typeof(double) || kind == typeof(float) ? (byte)0x6D : kind == typeof(bool) ? (byte)0x68 : (byte)0xE7;
 			w.Write(new byte[] { 0, 0, 0, 0, 1, 0 });  // user type, flags: nullable
-			if (kinds[c] == typeof(int) || kinds[c] == typeof(long) || kinds[c] == typeof(short))
-				w.Write(new byte[] { 0x26, (byte)(kinds[c] == typeof(long) ? 8 : kinds[c] == typeof(int) ? 4 : 2) });
-			else if (kinds[c] == typeof(decimal))
+			if (types[c] == 0x26)
+				w.Write(new byte[] { 0x26, (byte)(kind == typeof(long) ? 8 : kind == typeof(int) ? 4 : 2) });
+			else if (types[c] == 0x6A)
 			{
 				scales[c] = (byte)rows.Select(r => r[c] is decimal d ? d.Scale : 0).DefaultIfEmpty(0).Max();
 				w.Write(new byte[] { 0x6A, 17, 38, scales[c] });
 			}
-			else if (kinds[c] == typeof(double) || kinds[c] == typeof(float))
+			else if (types[c] == 0x6D)
 				w.Write(new byte[] { 0x6D, 8 });
-			else if (kinds[c] == typeof(bool))
+			else if (types[c] == 0x68)
 				w.Write(new byte[] { 0x68, 1 });
 			else
 			{
@@ -475,16 +477,16 @@ class Session
 			for (int c = 0; c < count; c++)
 			{
 				object value = row[c];
-				if (kinds[c] == typeof(int) || kinds[c] == typeof(long) || kinds[c] == typeof(short))
+				if (value is DBNull)
+					w.Write(types[c] == 0xE7 ? new byte[] { 0xFF, 0xFF } : new byte[] { 0 });
+				else if (types[c] == 0x26)
 				{
-					if (value is DBNull) { w.WriteByte(0); continue; }
-					byte[] bytes = kinds[c] == typeof(long) ? BitConverter.GetBytes((long)value) : kinds[c] == typeof(int) ? BitConverter.GetBytes((int)value) : BitConverter.GetBytes((short)value);
+					byte[] bytes = value is long l ? BitConverter.GetBytes(l) : value is int i ? BitConverter.GetBytes(i) : BitConverter.GetBytes((short)value);
 					w.WriteByte((byte)bytes.Length);
 					w.Write(bytes);
 				}
-				else if (kinds[c] == typeof(decimal))
+				else if (types[c] == 0x6A)
 				{
-					if (value is DBNull) { w.WriteByte(0); continue; }
 					decimal d = (decimal)value;
 					int[] bits = decimal.GetBits(d);
 					var magnitude = new BigInteger((uint)bits[0]) | new BigInteger((uint)bits[1]) << 32 | new BigInteger((uint)bits[2]) << 64;
@@ -495,20 +497,15 @@ class Session
 					w.WriteByte((byte)(d < 0 ? 0 : 1));
 					w.Write(bytes);
 				}
-				else if (kinds[c] == typeof(double) || kinds[c] == typeof(float))
+				else if (types[c] == 0x6D)
 				{
-					if (value is DBNull) { w.WriteByte(0); continue; }
 					w.WriteByte(8);
 					w.Write(BitConverter.GetBytes(Convert.ToDouble(value)));
 				}
-				else if (kinds[c] == typeof(bool))
-				{
-					if (value is DBNull) { w.WriteByte(0); continue; }
+				else if (types[c] == 0x68)
 					w.Write(new byte[] { 1, (byte)((bool)value ? 1 : 0) });
-				}
 				else
 				{
-					if (value is DBNull) { w.Write(new byte[] { 0xFF, 0xFF }); continue; }
 					byte[] bytes = Encoding.Unicode.GetBytes(value.ToString());
 					w.Write(BitConverter.GetBytes((ushort)Math.Min(bytes.Length, 8000)));
 					w.Write(bytes, 0, Math.Min(bytes.Length, 8000));
