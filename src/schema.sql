@@ -1,4 +1,4 @@
--- The tables of the DRIVE database that VAT Rate Change reads and writes, with the columns that its SQL names.
+-- The tables of the accounting database that VAT Rate Change reads and writes, with the columns that its SQL names.
 
 Create Table VATRate (ID int, Code varchar(10), Rate decimal(18,2));
 

@@ -44,14 +44,14 @@ namespace VATRateChange.Tests
 		}
 
 		[Theory]
-		[InlineData("", "drive", Db.Password, "A", "B", "chk_DefaultVAT", "Select DRIVE Database Server Name")]
+		[InlineData("", "Accounts", Db.Password, "A", "B", "chk_DefaultVAT", "Select DRIVE Database Server Name")]
 		[InlineData("127.0.0.1", "", Db.Password, "A", "B", "chk_DefaultVAT", "Select DRIVE Database Name")]
-		[InlineData("127.0.0.1", "drive", "wrong", "A", "B", "chk_DefaultVAT", "")]
-		[InlineData("127.0.0.1", "drive", Db.Password, "D", "B", "chk_DefaultVAT", "Old VAT Code does not exist in the Database")]
-		[InlineData("127.0.0.1", "drive", Db.Password, "A", "D", "chk_DefaultVAT", "New VAT Code does not exist in the Database")]
-		[InlineData("127.0.0.1", "drive", Db.Password, "A", "B", null, "Please select at least one option")]
-		[InlineData("127.0.0.1", "drive", Db.Password, "A", "A", "chk_DefaultVAT", "Old VAT Code and New VAT Code must be different ")]
-		[InlineData("127.0.0.1", "drive", Db.Password, "A", "B", "chk_DefaultVAT", Confirmation)]
+		[InlineData("127.0.0.1", "Accounts", "wrong", "A", "B", "chk_DefaultVAT", "")]
+		[InlineData("127.0.0.1", "Accounts", Db.Password, "D", "B", "chk_DefaultVAT", "Old VAT Code does not exist in the Database")]
+		[InlineData("127.0.0.1", "Accounts", Db.Password, "A", "D", "chk_DefaultVAT", "New VAT Code does not exist in the Database")]
+		[InlineData("127.0.0.1", "Accounts", Db.Password, "A", "B", null, "Please select at least one option")]
+		[InlineData("127.0.0.1", "Accounts", Db.Password, "A", "A", "chk_DefaultVAT", "Old VAT Code and New VAT Code must be different ")]
+		[InlineData("127.0.0.1", "Accounts", Db.Password, "A", "B", "chk_DefaultVAT", Confirmation)]
 		public void ChecksStopBeforeAnyChange(string server, string database, string password, string oldCode, string newCode, string option, string message)
 		{
 			Db.Reset("Insert Into Client Values (1,1,'A',17.5);");
@@ -71,7 +71,7 @@ namespace VATRateChange.Tests
 		public void ConnectsWithEachAuthenticationAndProtocol(string authentication, string protocol, string server)
 		{
 			Db.Reset("Insert Into Client Values (1,1,'A',17.5);");
-			var form = Window.Fill(authentication, protocol, server, "drive", Db.Password, "A", "B", "chk_DefaultVAT");
+			var form = Window.Fill(authentication, protocol, server, "Accounts", Db.Password, "A", "B", "chk_DefaultVAT");
 
 			Assert.Equal(new[] { Confirmation, "VAT Rate Changed Successfully" }, Window.ClickOk(form));
 			Assert.Equal("1 2 B 20.00", Db.Rows("Select * From Client"));

@@ -33,7 +33,7 @@ namespace VATRateChange.Tests
 
 		public static Form1 Fill(string oldCode, string newCode, params string[] options)
 		{
-			return Fill("SQL Server Authentication", "TCP/IP", "127.0.0.1", "drive", Db.Password, oldCode, newCode, options);
+			return Fill("SQL Server Authentication", "TCP/IP", "127.0.0.1", "Accounts", Db.Password, oldCode, newCode, options);
 		}
 
 		// Clicks OK, answers the confirmation with `confirm` and every other message with OK; returns the messages shown.
@@ -58,11 +58,11 @@ namespace VATRateChange.Tests
 		}
 	}
 
-	// The DRIVE database, reached through the SQL Server stand-in as the program reaches it.
+	// The accounting database, reached through the SQL Server stand-in as the program reaches it.
 	static class Db
 	{
-		public const string User = "sa", Password = "drive";
-		const string Connection = "Server=tcp:127.0.0.1; Database=DRIVE; User ID=" + User + "; Password=" + Password + ";";
+		public const string User = "sa", Password = "vatrate";
+		const string Connection = "Server=tcp:127.0.0.1; Database=Accounts; User ID=" + User + "; Password=" + Password + ";";
 
 		public static void Run(string sql)
 		{
