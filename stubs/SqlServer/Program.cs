@@ -1,6 +1,6 @@
 // SQL Server stand-in for VAT Rate Change (not SQL Server): a small TDS server on loopback, on TCP and on the
 // local named pipe that Mono's SqlClient looks for, that checks each login on PostgreSQL and hands the SQL on to it
-// through Npgsql. Arguments: --port (1433), --pg-host (127.0.0.1), --pg-port (5432), --pg-socket (/var/run/postgresql).
+// through Npgsql.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,15 +19,8 @@ static class Program
 	public static int Port = 1433, PgPort = 5432;
 	public static string PgHost = "127.0.0.1", PgSocket = "/var/run/postgresql";
 
-	static void Main(string[] args)
+	static void Main()
 	{
-		for (int i = 0; i + 1 < args.Length; i += 2)
-		{
-			if (args[i] == "--port") Port = int.Parse(args[i + 1]);
-			else if (args[i] == "--pg-host") PgHost = args[i + 1];
-			else if (args[i] == "--pg-port") PgPort = int.Parse(args[i + 1]);
-			else if (args[i] == "--pg-socket") PgSocket = args[i + 1];
-		}
 		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
 		var tcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -60,9 +53,9 @@ static class Program
 class Session
 {
 	// TDS packet types and tokens
-	const byte PreLogin = 0x12, Login7 = 0x10, Sspi = 0x11, SqlBatch = 0x01, Rpc = 0x03, Attention = 0x06, Reply = 0x04;
+	const byte PreLogin = 0x12, Login7 = 0x10, Sspi = 0x11, SqlBatch = 0x01, Rpc = 0x03, Reply = 0x04;
 	const byte DoneToken = 0xFD, DoneProcToken = 0xFE, DoneInProcToken = 0xFF;
-	const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
+	const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10;
 	// SQL_Latin1_General_CP1_CI_AS: code page 1252
 	static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 	static readonly Encoding CodePage = Encoding.GetEncoding(1252);
@@ -84,7 +77,6 @@ class Session
 				else if (type == Login7) { if (!Login(data)) return; }
 				else if (type == SqlBatch) Execute(Encoding.Unicode.GetString(data, SkipHeaders(data), data.Length - SkipHeaders(data)), new List<(string, object)>(), false);
 				else if (type == Rpc) ExecuteRpc(data);
-				else if (type == Attention) Send(Done(DoneToken, DoneAttention, 0));
 			}
 		}
 		catch (EndOfStreamException) { }
@@ -313,22 +305,6 @@ class Session
 				decimal value = (decimal)magnitude / (decimal)BigInteger.Pow(10, scale);
 				return negative ? -value : value;
 			}
-			case 0x6D: // FLTN
-			{
-				at++;
-				int length = data[at++];
-				object value = length == 0 ? DBNull.Value : length == 4 ? BitConverter.ToSingle(data, at) : BitConverter.ToDouble(data, at);
-				at += length;
-				return value;
-			}
-			case 0x68: // BITN
-			{
-				at++;
-				int length = data[at++];
-				object value = length == 0 ? DBNull.Value : data[at] != 0;
-				at += length;
-				return value;
-			}
 			case 0xE7: case 0xEF: case 0xA7: case 0xAF: // NVARCHAR, NCHAR, BIGVARCHAR, BIGCHAR
 			{
 				int maxLength = BitConverter.ToUInt16(data, at);
@@ -444,14 +420,13 @@ class Session
 		var w = new MemoryStream();
 		w.WriteByte(0x81);
 		w.Write(BitConverter.GetBytes((ushort)count));
-		// each column's TDS type: INTN, DECIMALN, FLTN, BITN, else NVARCHAR
+		// each column's TDS type: INTN, DECIMALN, else NVARCHAR
 		var types = new byte[count];
 		var scales = new byte[count];
 		for (int c = 0; c < count; c++)
 		{
 			Type kind = reader.GetFieldType(c);
-			types[c] = kind == typeof(int) || kind == typeof(long) || kind == typeof(short) ? (byte)0x26 : kind == typeof(decimal) ? (byte)0x6A
-				: kind == typeof(double) || kind == typeof(float) ? (byte)0x6D : kind == typeof(bool) ? (byte)0x68 : (byte)0xE7;
+			types[c] = kind == typeof(int) || kind == typeof(long) || kind == typeof(short) ? (byte)0x26 : kind == typeof(decimal) ? (byte)0x6A : (byte)0xE7;
 			w.Write(new byte[] { 0, 0, 0, 0, 1, 0 });  // user type, flags: nullable
 			if (types[c] == 0x26)
 				w.Write(new byte[] { 0x26, (byte)(kind == typeof(long) ? 8 : kind == typeof(int) ? 4 : 2) });
@@ -460,10 +435,6 @@ class Session
 				scales[c] = (byte)rows.Select(r => r[c] is decimal d ? d.Scale : 0).DefaultIfEmpty(0).Max();
 				w.Write(new byte[] { 0x6A, 17, 38, scales[c] });
 			}
-			else if (types[c] == 0x6D)
-				w.Write(new byte[] { 0x6D, 8 });
-			else if (types[c] == 0x68)
-				w.Write(new byte[] { 0x68, 1 });
 			else
 			{
 				w.Write(new byte[] { 0xE7, 0x40, 0x1F });
@@ -497,13 +468,6 @@ class Session
 					w.WriteByte((byte)(d < 0 ? 0 : 1));
 					w.Write(bytes);
 				}
-				else if (types[c] == 0x6D)
-				{
-					w.WriteByte(8);
-					w.Write(BitConverter.GetBytes(Convert.ToDouble(value)));
-				}
-				else if (types[c] == 0x68)
-					w.Write(new byte[] { 1, (byte)((bool)value ? 1 : 0) });
 				else
 				{
 					byte[] bytes = Encoding.Unicode.GetBytes(value.ToString());
