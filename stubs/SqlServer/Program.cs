@@ -16,8 +16,8 @@ using Npgsql;
 
 static class Program
 {
-	public static int Port = 1433, PgPort = 5432;
-	public static string PgHost = "127.0.0.1", PgSocket = "/var/run/postgresql";
+	public const int Port = 1433, PgPort = 5432;
+	public const string PgHost = "127.0.0.1", PgSocket = "/var/run/postgresql";
 
 	static void Main()
 	{
@@ -75,7 +75,7 @@ class Session
 				var (type, data) = ReadMessage();
 				if (type == PreLogin) SendPreLogin();
 				else if (type == Login7) { if (!Login(data)) return; }
-				else if (type == SqlBatch) Execute(Encoding.Unicode.GetString(data, SkipHeaders(data), data.Length - SkipHeaders(data)), new List<(string, object)>(), false);
+				else if (type == SqlBatch) Execute(Encoding.Unicode.GetString(data.AsSpan(SkipHeaders(data))), new List<(string, object)>(), false);
 				else if (type == Rpc) ExecuteRpc(data);
 			}
 		}
