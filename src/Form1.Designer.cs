@@ -434,7 +434,10 @@ namespace VATRateChange
 			// 1. ------- Validations
 
 			if(ValidAll() == false)
+			{
+				this.Cursor = Cursors.Default;
 				return;
+			}
 
 			if ( IsVATExist(cmb_OldVAT.Text.Trim()) == false ) 
 			{
@@ -1137,7 +1140,7 @@ namespace VATRateChange
 			Cursor.Current = Cursors.WaitCursor;
 			DataTable dtblProforma =  new DataTable();
 			int intTranID=0;
-			string strSql = "Select Distinct TranID from RecurringJournal where TranType='Sales Invoice' and VATRate=" + dblOldVATRate ;
+			string strSql = "Select Distinct TranID from RecurringJournal where TranType='Sales Invoice' and VATRate=" + dblOldVATRate.ToString(System.Globalization.CultureInfo.InvariantCulture) ;
 
 			try 
 			{
@@ -1178,7 +1181,7 @@ namespace VATRateChange
 			double dblGrossAmount=0;
 
 			string strSql = "Select ID,VatRefID,TranSubType,Debit,Credit,NetAmount,VatAmount,GrossAmount,VATID,VATCode,VATRate from RecurringJournal ";
-				strSql = strSql + "where TranID=" + intTranID.ToString() + " and TranType='Sales Invoice' and TranSubType='Analysis' and VATRate=" + dblOldVATRate;
+				strSql = strSql + "where TranID=" + intTranID.ToString() + " and TranType='Sales Invoice' and TranSubType='Analysis' and VATRate=" + dblOldVATRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			try 
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter(strSql,objSQlConn);       
@@ -1209,6 +1212,8 @@ namespace VATRateChange
 			{
 				Cursor.Current = Cursors.Default;
 				MessageBox.Show(se.Message ); 
+				objSQlComm.Dispose();
+				objSQlConn.Close();
 				return;
 			}
 			Cursor.Current = Cursors.Default;
@@ -1309,7 +1314,7 @@ namespace VATRateChange
 			int intTranID=0;
 			string strSql = "Select Distinct J1.TranID from Journal J1, Journal J2 where " ;
 			strSql = strSql + "J2.TranID=J1.TranID and J1.TranType='Sales Invoice' and J1.TranSubType='Analysis' and J2.ProformaBill='Yes' ";
-			strSql = strSql + "and J2.AllocAmount=0 and J2.TranSubType='Master Control' and J1.VATRate=" + dblOldVATRate;
+			strSql = strSql + "and J2.AllocAmount=0 and J2.TranSubType='Master Control' and J1.VATRate=" + dblOldVATRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			try 
 			{
@@ -1350,7 +1355,7 @@ namespace VATRateChange
 			double dblGrossAmount=0;
 
 			string strSql = "Select * from Journal ";
-			strSql = strSql + "where TranID=" + intTranID.ToString() + " and TranType='Sales Invoice' and TranSubType in('Analysis','VAT') and ProformaBill='Yes' and VATRate=" + dblOldVATRate;
+			strSql = strSql + "where TranID=" + intTranID.ToString() + " and TranType='Sales Invoice' and TranSubType in('Analysis','VAT') and ProformaBill='Yes' and VATRate=" + dblOldVATRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			try 
 			{
@@ -1382,6 +1387,8 @@ namespace VATRateChange
 			{
 				Cursor.Current = Cursors.Default;
 				MessageBox.Show(se.Message ); 
+				objSQlComm.Dispose();
+				objSQlConn.Close();
 				return;
 			}
 			Cursor.Current = Cursors.Default;
@@ -1568,7 +1575,7 @@ namespace VATRateChange
 				strSql ="Update Journal Set Debit=Netamount+@VATAmount,VATAmount=@VATAmount,GrossAmount=Netamount+@VATAmount,";
 				strSql = strSql + "ConvDebit=ConvNetamount+@VATAmount,ConvVATAmount=@VATAmount,ConvGrossAmount=ConvNetamount+@VATAmount,";
 				strSql = strSql + "VATID=@VATID,VATCode=@VATCode,VATRate=@VATRate where TranID=" + intTranID.ToString() + " and TranType='Sales Invoice'";
-				strSql = strSql + "and TranSubType in ('Control') and NetAmount=" + dblNAmt.ToString();
+				strSql = strSql + "and TranSubType in ('Control') and NetAmount=" + dblNAmt.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				objSQlComm.CommandText = strSql;
 
 				objSQlComm.Parameters.Add(new System.Data.SqlClient.SqlParameter("@VATAmount",System.Data.SqlDbType.Decimal));
@@ -1622,6 +1629,7 @@ namespace VATRateChange
 		private void UpdateUnpaidProformaWIP(int intJournalID,double dblFactor)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm= new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
 				int intID = 0;
@@ -1631,7 +1639,6 @@ namespace VATRateChange
 				string strSql = "";
 				DataTable dtblProforma =  new DataTable();
 
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1675,20 +1682,23 @@ namespace VATRateChange
 
 					objSQlComm.ExecuteNonQuery();
 				}		
+				objSQlConn.Close();
+				objSQlComm.Dispose();
 			}
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateClientDefaultVAT(int intOldVATID,int intNewVATID,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1715,15 +1725,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateDefaultJobDefaultVAT(int intOldVATID,int intNewVATID,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1750,15 +1761,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateJobDefaultVAT(int intOldVATID,int intNewVATID,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1785,15 +1797,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateSupplierDefaultVAT(int intOldVATID,int intNewVATID,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1820,15 +1833,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateNominalAnalysisDefaultVAT(int intOldVATID,int intNewVATID)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1851,15 +1865,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateWIPAnalysisDefaultVAT(string strOldVATCode,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1884,15 +1899,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateClientMandatoryDefaultVAT(int intOldVATID,int intNewVATID)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1915,15 +1931,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateJobMandatoryDefaultVAT(int intOldVATID,int intNewVATID)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1946,15 +1963,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateRecurringJobDefaultVAT(int intOldVATID,int intNewVATID,string strVATCODE,double dblVATRATE)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -1981,15 +1999,16 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 
 		private void UpdateSupplierMandatoryDefaultVAT(int intOldVATID,int intNewVATID)
 		{
 			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			try
 			{
-				System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
 					objSQlConn.Open();
@@ -2012,6 +2031,7 @@ namespace VATRateChange
 			{
 				MessageBox.Show(ex.ToString());
 				objSQlComm.Dispose();
+				objSQlConn.Close();
 			}
 		}
 		#endregion

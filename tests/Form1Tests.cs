@@ -1,5 +1,7 @@
 using System;
+using System.Data.SqlClient;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -134,7 +136,12 @@ namespace VATRateChange.Tests
 				+ "Insert Into WIP Values (1,11,'Bill','Bills Raised',60,10.5,70.5,60,10.5,70.5), (2,11,'Bill','Bills Raised',90,15.75,105.75,90,15.75,105.75), "
 				+ "(3,21,'Bill','Bills Raised',100,17.5,117.5,100,17.5,117.5);");
 
+			// connections to the stand-in still open once the pools let their idle ones go
+			Func<int> open = () => { SqlConnection.ClearAllPools(); return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 1433 && c.State == TcpState.Established); };
+			int before = open();
+
 			Assert.Equal(new[] { Confirmation, "You must run recalculation to update balance" }, Window.ClickOk(Window.Fill("A", "B", "chk_ProformaVAT")));
+			Assert.Equal(before, open());
 
 			Assert.Equal("11 180.00 0.00 150.00 30.00 180.00 180.00 0.00 150.00 30.00 180.00 2 B 20.00; "
 				+ "12 120.00 0.00 100.00 20.00 120.00 120.00 0.00 100.00 20.00 120.00 1 A 17.50; 13 60.00 0.00 50.00 10.00 60.00 60.00 0.00 50.00 10.00 60.00 1 A 17.50; "
