@@ -553,7 +553,7 @@ namespace VATRateChange
 		{
 			bool boolOpen = true;
 
-			System.Data.SqlClient.SqlConnection connMySql = new System.Data.SqlClient.SqlConnection();
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection();
 
 			if(cmb_Authentication.Text == "Windows Authentication")
 			{
@@ -564,9 +564,9 @@ namespace VATRateChange
 					else
 						ConnStr = "Server = tcp:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; Trusted_Connection = True;";    	//Win 2003
 
-					connMySql.ConnectionString = ConnStr;
-					connMySql.Open();
-					connMySql.Close();
+					objSQlConn.ConnectionString = ConnStr;
+					objSQlConn.Open();
+					objSQlConn.Close();
 				}
 				catch(Exception ex) 
 				{
@@ -584,9 +584,9 @@ namespace VATRateChange
 						ConnStr = "Server = tcp:" + txt_Server.Text.Trim() + "; Database = " + txt_DB.Text.Trim() + "; User ID = " + txt_Username.Text.Trim() 
 							+ "; Password = " + txt_Password.Text.Trim() + "; Trusted_Connection = False; PersistSecurityInfo = True;";
 
-					connMySql.ConnectionString = ConnStr;
-					connMySql.Open();
-					connMySql.Close();
+					objSQlConn.ConnectionString = ConnStr;
+					objSQlConn.Open();
+					objSQlConn.Close();
 				}
 				catch(Exception ex) 
 				{
@@ -2038,23 +2038,23 @@ namespace VATRateChange
 
 		private bool IsTableExist(string strTableName) 
 		{
-			System.Data.SqlClient.SqlConnection myMySqlConn2 = new System.Data.SqlClient.SqlConnection(ConnStr);
-			if (myMySqlConn2.State == ConnectionState.Closed) 
+			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
+			if (objSQlConn.State == ConnectionState.Closed) 
 			{
-				myMySqlConn2.Open();
+				objSQlConn.Open();
 			}
 
-			System.Data.SqlClient.SqlCommand mySqlComm = new System.Data.SqlClient.SqlCommand();
-			mySqlComm.Connection = myMySqlConn2;
+			System.Data.SqlClient.SqlCommand objSQlComm = new System.Data.SqlClient.SqlCommand();
+			objSQlComm.Connection = objSQlConn;
 			string strSql = "Select count(*) from " + strTableName;
-			mySqlComm.CommandText = strSql;
+			objSQlComm.CommandText = strSql;
 			
-			System.Data.DataTable dsu = new System.Data.DataTable(); 
+			System.Data.DataTable dtblTable = new System.Data.DataTable(); 
 			try
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
-				myDataAdapter.SelectCommand = mySqlComm;
-				myDataAdapter.Fill(dsu);
+				myDataAdapter.SelectCommand = objSQlComm;
+				myDataAdapter.Fill(dtblTable);
 			}
 			catch 
 			{				 
@@ -2062,9 +2062,9 @@ namespace VATRateChange
 				return false;
 			}
 
-			mySqlComm.Dispose();
-			myMySqlConn2.Close();
-			myMySqlConn2.Dispose();
+			objSQlComm.Dispose();
+			objSQlConn.Close();
+			objSQlConn.Dispose();
 			return true;
 		}
 	}
