@@ -568,7 +568,7 @@ namespace VATRateChange
 					objSQlConn.Open();
 					objSQlConn.Close();
 				}
-				catch(Exception ex) 
+				catch(Exception) 
 				{
 					boolOpen = false;
 				}
@@ -588,7 +588,7 @@ namespace VATRateChange
 					objSQlConn.Open();
 					objSQlConn.Close();
 				}
-				catch(Exception ex) 
+				catch(Exception) 
 				{
 					boolOpen = false;
 				}
@@ -600,7 +600,6 @@ namespace VATRateChange
 		{
 			bool blnVATExist = false;
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
 
 			string strSql = "Select count(*) as CNT From VATRate where Code=@Code";
 
@@ -640,7 +639,6 @@ namespace VATRateChange
 		{
 			bool blnVATExist = false;
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
 			string strSql = "";
 
 			if(strType == "ReurringBill")
