@@ -744,8 +744,8 @@ namespace VATRateChange
 		private void FetchClientDefaultVAT(string strConnstr, int intOldVATID,int intNewVATID,string strNewVATCode,double dblNewVATRate)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblClient =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -761,11 +761,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblClient);
+				foreach(DataRow mydatarow in dtblClient.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateClientDefaultVAT(objSQlComm, intTaskBreakupID, intNewVATID,strNewVATCode,dblNewVATRate);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateClientDefaultVAT(objSQlComm, intID, intNewVATID,strNewVATCode,dblNewVATRate);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -810,8 +810,8 @@ namespace VATRateChange
 		private void FetchDefaultJobVAT(string strConnstr, int intOldVATID,int intNewVATID,string strNewVATCode,double dblNewVATRate)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblDefaultJob =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -827,11 +827,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblDefaultJob);
+				foreach(DataRow mydatarow in dtblDefaultJob.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateDefaultJOBVAT(objSQlComm, intTaskBreakupID, intNewVATID,strNewVATCode,dblNewVATRate);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateDefaultJOBVAT(objSQlComm, intID, intNewVATID,strNewVATCode,dblNewVATRate);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -876,8 +876,8 @@ namespace VATRateChange
 		private void FetchJobDefaultVAT(string strConnstr, int intOldVATID,int intNewVATID,string strNewVATCode,double dblNewVATRate)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblJob =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -893,11 +893,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblJob);
+				foreach(DataRow mydatarow in dtblJob.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateJobDefaultVAT(objSQlComm, intTaskBreakupID, intNewVATID,strNewVATCode,dblNewVATRate);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateJobDefaultVAT(objSQlComm, intID, intNewVATID,strNewVATCode,dblNewVATRate);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -942,8 +942,8 @@ namespace VATRateChange
 		private void FetchSupplierDefaultVAT(string strConnstr, int intOldVATID,int intNewVATID,string strNewVATCode,double dblNewVATRate)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblSupplier =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -959,11 +959,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblSupplier);
+				foreach(DataRow mydatarow in dtblSupplier.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateSupplierDefaultVAT(objSQlComm, intTaskBreakupID, intNewVATID,strNewVATCode,dblNewVATRate);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateSupplierDefaultVAT(objSQlComm, intID, intNewVATID,strNewVATCode,dblNewVATRate);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -1008,8 +1008,8 @@ namespace VATRateChange
 		private void FetchNominalDefaultVAT(string strConnstr, int intOldVATID,int intNewVATID)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblNominal =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -1025,11 +1025,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblNominal);
+				foreach(DataRow mydatarow in dtblNominal.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateNominalDefaultVAT(objSQlComm, intTaskBreakupID, intNewVATID);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateNominalDefaultVAT(objSQlComm, intID, intNewVATID);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -1070,8 +1070,8 @@ namespace VATRateChange
 		private void FetchWIPAnalysisDefaultVAT(string strConnstr, string strOldVATCode,string strNewVATCode,double dblNewVATRate)
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
-			int intTaskBreakupID=0;
+			DataTable dtblWIPAnalysis =  new DataTable();
+			int intID=0;
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(strConnstr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -1089,11 +1089,11 @@ namespace VATRateChange
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter();       
 				myDataAdapter.SelectCommand = objSQlComm;
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblWIPAnalysis);
+				foreach(DataRow mydatarow in dtblWIPAnalysis.Rows)
 				{
-					intTaskBreakupID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
-					UpdateWIPAnalysisDefaultVAT(objSQlComm, intTaskBreakupID,strNewVATCode,dblNewVATRate);
+					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
+					UpdateWIPAnalysisDefaultVAT(objSQlComm, intID,strNewVATCode,dblNewVATRate);
 				}
 			}
 			catch (System.Data.SqlClient.SqlException se) 
@@ -1136,15 +1136,15 @@ namespace VATRateChange
 		private void FetchInvoiceAndUpdateVAT()
 		{		
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
+			DataTable dtblInvoice =  new DataTable();
 			int intTranID=0;
 			string strSql = "Select Distinct TranID from RecurringJournal where TranType='Sales Invoice' and VATRate=" + dblOldVATRate.ToString(System.Globalization.CultureInfo.InvariantCulture) ;
 
 			try 
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter(strSql,ConnStr);       
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblInvoice);
+				foreach(DataRow mydatarow in dtblInvoice.Rows)
 				{
 					intTranID = Convert.ToInt32(mydatarow["TranID"].ToString().Trim());
 					FetchInvoiceAndUpdateVAT(intTranID,strNewVATCode);
@@ -1162,7 +1162,7 @@ namespace VATRateChange
 		private void FetchInvoiceAndUpdateVAT(int intTranID,string strNewVATCode)
 		{
 			Cursor.Current = Cursors.WaitCursor;
-			DataTable dtblProforma =  new DataTable();
+			DataTable dtblAnalysis =  new DataTable();
 			System.Data.SqlClient.SqlConnection objSQlConn = new System.Data.SqlClient.SqlConnection(ConnStr);
 			if (objSQlConn.State == ConnectionState.Closed) 
 			{
@@ -1183,8 +1183,8 @@ namespace VATRateChange
 			try 
 			{
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter(strSql,objSQlConn);       
-				myDataAdapter.Fill(dtblProforma);
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				myDataAdapter.Fill(dtblAnalysis);
+				foreach(DataRow mydatarow in dtblAnalysis.Rows)
 				{
 					intID = 0;intVatRefID = 0;strTranSubType = "";dblNetAmount = 0;dblVATAmount=0;dblGrossAmount=0;
 
@@ -1635,7 +1635,7 @@ namespace VATRateChange
 				double dblVATAmnt = 0;		
 				double dblGrossAmount = 0;		
 				string strSql = "";
-				DataTable dtblProforma =  new DataTable();
+				DataTable dtblWIP =  new DataTable();
 
 				if (objSQlConn.State == ConnectionState.Closed) 
 				{
@@ -1647,9 +1647,9 @@ namespace VATRateChange
 				strSql = "Select * from WIP where JournalID=" + intJournalID.ToString() + " and TranType='Bill' and TranSubType='Bills Raised' ";
 				objSQlComm.CommandText = strSql;
 				System.Data.SqlClient.SqlDataAdapter myDataAdapter = new System.Data.SqlClient.SqlDataAdapter(strSql,objSQlConn);       
-				myDataAdapter.Fill(dtblProforma);
+				myDataAdapter.Fill(dtblWIP);
 				
-				foreach(DataRow mydatarow in dtblProforma.Rows)
+				foreach(DataRow mydatarow in dtblWIP.Rows)
 				{
 					intID = Convert.ToInt32(mydatarow["ID"].ToString().Trim());
 					dblNetAmount = Convert.ToDouble(mydatarow["NetAmount"].ToString().Trim());					
