@@ -641,7 +641,7 @@ namespace VATRateChange
 			Cursor.Current = Cursors.WaitCursor;
 			string strSql = "";
 
-			if(strType == "ReurringBill")
+			if(strType == "RecurringBill")
 				strSql = "Select Count(*) as CNT from RecurringJournal where TranID=" + intTranID.ToString() + " and trantype='Sales Invoice' and  transubtype='Master Control' and VATID<>0 ";
 
 			if(strType == "ProformaBill")
@@ -1201,7 +1201,7 @@ namespace VATRateChange
 						UpdateJournal(objSQlComm,intVatRefID,"",dblVATAmount,dblVATAmount,dblVATAmount,intNewVATID,strNewVATCode,dblNewVATRate);
 				}
 
-				if(IsVATExistMasterControl(intTranID,"ReurringBill") == true)
+				if(IsVATExistMasterControl(intTranID,"RecurringBill") == true)
 					UpdateJournalMasterControlAndControl(objSQlComm,intTranID,intNewVATID,strNewVATCode,dblNewVATRate);
 				else
 					UpdateJournalMasterControlAndControl(objSQlComm,intTranID,0,"",0);
